@@ -18,7 +18,6 @@ namespace word_game.Tests
             m_Fixture = fixture;
         }
 
-
         [Fact]
         public void StartOpensTheTitleMenuWithItsMusicLooping()
         {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Xml.Serialization;
-using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using word_game.State;
@@ -27,7 +26,6 @@ namespace word_game.Tests
         {
             return new CHiScoreState(m_Fixture.Game.GraphicsDevice, m_Fixture.Game.Content, Field<SpriteFont>(m_Fixture.Game, "m_LetterFont"));
         }
-
 
         private static string Substate(CHiScoreState state)
         {

@@ -28,7 +28,6 @@ namespace word_game.Tests
             return new CPlayState(Field<SpriteFont>(game, "m_LetterFont"), nLetters, game.Content.Load<SpriteFont>("wordbank"), game.GraphicsDevice, game.Content);
         }
 
-
         private static void Submit(CPlayState play, string szWord)
         {
             Press(play, szWord.Select(c => Keys.A + (c - 'a')).Append(Keys.Enter).ToArray());
