@@ -25,9 +25,9 @@ public struct tHiScore : IComparable
     {
         if (obj is tHiScore)
         {
-            tHiScore us = (tHiScore)obj;
+            tHiScore other = (tHiScore)obj;
 
-            return -nValue.CompareTo(us.nValue);
+            return -nValue.CompareTo(other.nValue);
         }
         else return 0;
     }
