@@ -253,8 +253,7 @@ namespace word_game
                             if (ew.szWord.Length.Equals(m_nLongestWordLength))
                             {
                                 // do the damn flash kind of damn like it did
-                                Color c = new Color();
-                                c = Color.Red;
+                                Color c = Color.Red;
                                 byte b = (byte)((m_WordFlashTimer.TotalMilliseconds / WORD_FLASH_TIME_MS) * 255);
                                 c.B = b;
                                 c.G = b;
@@ -295,8 +294,7 @@ namespace word_game
                             if (ew.szWord.Length.Equals(m_nLongestWordLength))
                             {
                                 // do the damn flash kind of damn like it did
-                                Color c = new Color();
-                                c = Color.Red;
+                                Color c = Color.Red;
                                 byte b = (byte)((m_WordFlashTimer.TotalMilliseconds / WORD_FLASH_TIME_MS) * 255);
                                 c.B = b;
                                 c.G = b;
