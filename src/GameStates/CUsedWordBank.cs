@@ -172,7 +172,7 @@ namespace word_game
                 if (sMilliseconds < 0)
                 {
                     // get he distance to move and adjust
-                    m_fScrollPosition -= (float)sMilliseconds * 0.1f;
+                    m_fScrollPosition -= sMilliseconds * 0.1f;
 
                     // see if we need to reset
                     if (m_fScrollPosition > 0.0f)
@@ -183,7 +183,7 @@ namespace word_game
                 else
                 {
                     // get he distance to move and adjust
-                    m_fScrollPosition -= (float)sMilliseconds * 0.1f;
+                    m_fScrollPosition -= sMilliseconds * 0.1f;
 
                     // see if we need to reset
                     if (m_fScrollPosition < -(long)m_unMasterPixelLength)

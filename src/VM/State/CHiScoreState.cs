@@ -431,7 +431,7 @@ namespace word_game.State
             int i;
             Color c = Color.Black;
             Color cBlink = c;
-            cBlink.A = (byte)(MathHelper.Lerp(255, 0, (float)m_CursorFlash.TotalMilliseconds / (float)CURSOR_FLASH_TIME_MS));
+            cBlink.A = (byte)(MathHelper.Lerp(255, 0, (float)m_CursorFlash.TotalMilliseconds / CURSOR_FLASH_TIME_MS));
 
 
             switch (m_Substate)
