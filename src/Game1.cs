@@ -66,7 +66,7 @@ namespace word_game
             m_TransitionTime = new TimeSpan(0, 0, 0);
 
             m_Rand = new Random(Environment.TickCount);
-            ((CMenuState)m_State).PlayMusic(true);
+            MenuState.PlayMusic(true);
         }
 
         /// <summary>
@@ -140,9 +140,7 @@ namespace word_game
                     m_TransitionTime = new TimeSpan(0, 0, 0, 1);
 
                     // Transition complete -- change states
-                    CGameState.eReturnCodes ChangeTo = m_ReturnCode;
-
-                    switch (ChangeTo)
+                    switch (m_ReturnCode)
                     {
                         case CGameState.eReturnCodes.INIT_WITH_6:
                             {
