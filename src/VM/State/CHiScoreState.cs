@@ -283,7 +283,6 @@ namespace word_game.State
         public override CGameState.eReturnCodes Update(GameTime deltaTime)
         {
             KeyboardState KeyboardInfo = Keyboard.GetState();
-            GamePadState GamepadInfo = GamePad.GetState(PlayerIndex.One);
 
             m_CursorFlash = m_CursorFlash.Subtract(deltaTime.ElapsedGameTime);
             if (m_CursorFlash.TotalMilliseconds < 0.0)
